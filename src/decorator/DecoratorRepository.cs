@@ -1,0 +1,173 @@
+using System;
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Threading;
+
+namespace tattva2.decorator {
+    public class DecoratorRepository {
+        public static D Create<D, M>(D pChild, M pDecoMethods) where D : class {
+            return null;
+        }
+    }
+
+    /// <summary>
+    /// Builds a runtime type that implements interface D around pChild, using the PreCall and
+    /// PostCall methods found on M.
+    /// </summary>
+    internal class CreateDecorator<D,M> where D : class where M : class {
+        /// <summary>
+        /// Runs once per closed D,M pair, so each pair gets its own dynamic assembly and module.
+        /// Run access keeps them in memory only.
+        /// </summary>
+        static CreateDecorator() {
+            AssemblyName lName = new AssemblyName("AssemblyDecorators");
+            sAssemblyBldr = Thread.GetDomain().DefineDynamicAssembly(lName, AssemblyBuilderAccess.Run);
+            sModuleBldr = sAssemblyBldr.DefineDynamicModule("ModuleDecorators");
+        }
+
+        public CreateDecorator(D pChild, M pDecoMethods) {
+            mChild = pChild;
+            mDecoMethodsInstance = pDecoMethods;
+            Init();
+            CreateDecoratorType();
+        }
+
+        // ---- Locals ---------------------------------------
+        private D mChild = null;
+        private Type mTypeOfD = typeof(D);
+        private FieldBuilder mChildFld = null;
+        private M mDecoMethodsInstance = null;
+        private Type mTypeOfM = typeof(M);
+        private MethodInfo mPreMethod = null;
+        private MethodInfo mPostMethod = null;
+
+        static private AssemblyBuilder sAssemblyBldr = null;
+        static private ModuleBuilder sModuleBldr = null;
+
+        /// <summary>
+        /// D must be an interface. Only public methods of M count, the attribute type must match
+        /// exactly, and the method must return void. The first match for each role wins, and at
+        /// least one role must be found.
+        /// </summary>
+        private void Init() {
+            if (!mTypeOfD.IsInterface)
+                throw new DecoratorException(DecoratorErrorCode.NotAnInterface);
+
+            // Check the decoMethod methods
+            Type lTypePreCallAttr = typeof(PreCallAttribute);
+            Type lTypePostCallAttr = typeof(PostCallAttribute);
+            foreach (MethodInfo lMethod in mTypeOfM.GetMethods()) {
+                TattvaAttribute[] lAttributes =
+                    (TattvaAttribute[])lMethod.GetCustomAttributes(typeof(TattvaAttribute), true);
+
+                foreach (Attribute lAttr in lAttributes) {              // NOTE: ASSERT 1
+                    if (mPreMethod == null && lTypePreCallAttr.Equals(lAttr.GetType()) &&
+                        lMethod.ReturnType.Equals(typeof(void))) {
+                        mPreMethod = lMethod;
+                    } else 
+                        if (mPostMethod == null && lTypePostCallAttr.Equals(lAttr.GetType()) &&
+                            lMethod.ReturnType.Equals(typeof(void)))
+                            mPostMethod = lMethod;
+                        else {
+                            // Invalid method ... not important
+                        }
+                }
+            }
+
+            // ASSERT 1: if (mPreMethod != null) then it is an pre call method
+            // ASSERT 2: if (mPostMethod != null) then it is an post call method
+            if (mPreMethod == null && mPostMethod == null)
+                throw new DecoratorException(DecoratorErrorCode.NoPreOrPostMethod);
+        }
+
+        private void CreateDecoratorType() {
+
+            // D named IOrder and M named Hooks give the type name "IOrder_Hooks".
+            TypeBuilder lTypeBldr = sModuleBldr.DefineType(mTypeOfD.Name + "_" + mTypeOfM.Name, TypeAttributes.AutoClass);
+
+            lTypeBldr.AddInterfaceImplementation(mTypeOfD);
+
+            CreateConstructor(lTypeBldr);
+            foreach (MethodInfo lMethod in mTypeOfD.GetMethods()) {
+                CreateDecoratorMethod(lTypeBldr, lMethod);
+            }
+        }
+
+        private void CreateConstructor(TypeBuilder lTypeBldr) {
+            mChildFld = lTypeBldr.DefineField("m" + mTypeOfD.Name, mTypeOfD,
+                FieldAttributes.Private);
+
+            // FamANDAssem | Family is 2 | 4 = 6, the value of Public.
+            ConstructorBuilder lConBldr = lTypeBldr.DefineDefaultConstructor(
+                MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.HideBySig |
+                MethodAttributes.SpecialName | MethodAttributes.RTSpecialName);
+
+            ILGenerator lConCode = lConBldr.GetILGenerator();
+            lConCode.Emit(OpCodes.Ldarg_0);
+            lConCode.Emit(OpCodes.Call, typeof(object).GetConstructor(Type.EmptyTypes));
+            lConCode.Emit(OpCodes.Ldarg_0);
+            lConCode.Emit(OpCodes.Ldarg_1);
+            lConCode.Emit(OpCodes.Stfld, mChildFld);
+            lConCode.Emit(OpCodes.Ret);
+        }
+
+        private void CreateDecoratorMethod(TypeBuilder lTypeBldr, MethodInfo lMethod) {
+            // Access is Public as above. VtableLayoutMask has the value of NewSlot, and Virtual
+            // with Final lets the method implement the interface member without being overridable.
+            MethodBuilder lDecoMthd = lTypeBldr.DefineMethod(lMethod.Name,
+                MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.Final |
+                        MethodAttributes.Virtual | MethodAttributes.HideBySig |
+                MethodAttributes.VtableLayoutMask,
+                lMethod.ReturnType, GetParameterTypes(lMethod.GetParameters()));
+
+            ILGenerator lMthdCode = lDecoMthd.GetILGenerator();
+            bool lHasNoReturnType = lMethod.ReturnType.Equals(typeof(void));
+
+            if (!lHasNoReturnType) {
+                LocalBuilder lLocalVar = lMthdCode.DeclareLocal(lMethod.ReturnType);
+            }
+
+            // Call before method
+            HelperMethodCall(lMethod, lDecoMthd, lMthdCode, mPreMethod);
+        }
+
+        private void HelperMethodCall(MethodInfo pParentMethod, MethodBuilder pCurrMthd,
+            ILGenerator pCurrMthdCode, MethodInfo pHelperMethod) {
+            if (pHelperMethod != null) {
+                #region build parameter list
+                // Each helper parameter receives the first wrapped-method parameter whose type is
+                // assignable to it, or null when none matches.
+                foreach (var lArg in pHelperMethod.GetParameters()) {
+                    Type lTypeDemanded = lArg.ParameterType;
+                    bool lArgFound = false;
+                    short lArgPos = 0;
+                    foreach (var lSrc in pParentMethod.GetParameters()) {
+                        if (lTypeDemanded.IsAssignableFrom(lSrc.ParameterType)) {
+                            lArgFound = true;
+                            pCurrMthdCode.Emit(OpCodes.Ldarg, lArgPos);
+                            break;
+                        }
+                        lArgPos++;
+                    }
+
+                    if (!lArgFound)
+                        pCurrMthdCode.Emit(OpCodes.Ldnull);
+                };
+                #endregion build parameter list
+                if (pHelperMethod.IsStatic) {
+                    pCurrMthdCode.Emit(OpCodes.Callvirt, pHelperMethod);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Returns the parameter types in declaration order, as DefineMethod takes them.
+        /// </summary>
+        private Type[] GetParameterTypes(ParameterInfo[] parameterInfo) {
+            Type[] lResult = new Type[parameterInfo.Length];
+            for (int lIdx = 0; lIdx < lResult.Length; lIdx++)
+                lResult[lIdx] = parameterInfo[lIdx].ParameterType;
+            return lResult;
+        }
+    }
+}
