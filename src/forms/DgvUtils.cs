@@ -104,6 +104,13 @@ namespace tattva2.forms
          dgvc.AutoSizeMode    = lCol.Attr.AutoSizeMode;
          dgvc.DataPropertyName= lCol.Prop.Name; // MUST set binding to BO
          dgvc.DisplayIndex    = lCol.Attr.DisplayIndex;
+         dgvc.HeaderText      = lCol.Attr.HeaderText;
+         dgvc.Frozen          = lCol.Attr.Frozen;
+         dgvc.ReadOnly        = lCol.Attr.ReadOnly;
+         dgvc.SortMode        = lCol.Attr.SortMode;
+         dgvc.ToolTipText     = lCol.Attr.ToolTipText;
+         dgvc.Visible         = lCol.Attr.Visible;
+         dgvc.DividerWidth    = lCol.Attr.DividerWidth;
       }
 
       DataGridViewColumn TextBoxColumn(DGVColData lCol) {

@@ -120,7 +120,14 @@ namespace tattva2.forms {
         }
 
         // ---- extension points ----
+        /// <summary>
+        /// A text box bound to a property whose DataAttribute has a Length gets that MaxLength.
+        /// </summary>
         internal virtual void SetDataProperties(Control pCtrl, FormControl pFrmCtrl) {
+            TextBox lTextBox = pCtrl as TextBox;
+            if (lTextBox != null && pFrmCtrl.DataAttr != null && pFrmCtrl.DataAttr.Length > 0) {
+                lTextBox.MaxLength = pFrmCtrl.DataAttr.Length;
+            }
         }
 
         /// <summary>
@@ -204,6 +211,13 @@ namespace tattva2.forms {
 
             return lCtrlProperty;
         }
+    }
+
+    /// <summary>
+    /// Marks a property bound to a group of radio buttons; RadioFormControl takes it.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property, AllowMultiple = false)]
+    public class RadioGroupAttribute : ControlAttribute {
     }
 
     /// <summary>

@@ -2,6 +2,10 @@ using System;
 using System.Runtime.Serialization;
 
 namespace tattva2.forms {
+   public enum FormsErrorCode {
+      Unknown
+   }
+
    /// <summary>
    /// Tattva forms errors
    /// </summary>
