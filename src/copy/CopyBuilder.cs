@@ -61,6 +61,23 @@ namespace tattva2.copy
 	}
 	#endregion
 
+	#region Copier types
+
+	/// <summary>
+	/// Called by a copier with the source and the new object once every property is copied.
+	/// </summary>
+	public delegate void CopyCallback<O, N>(O pOld, N pNew);
+
+	/// <summary>
+	/// Implemented by the copier that CopyBuilder emits from O to N.
+	/// </summary>
+	public interface ICopyType<O, N>
+	{
+		N Copy(O pOld, CopyCallback<O, N> pCallback);
+	}
+
+	#endregion
+
 	#region CopyBuilder
 
 	/// <summary>
@@ -70,8 +87,7 @@ namespace tattva2.copy
 	public class CopyBuilder
 	{
         /// <summary>
-        /// Keyed by N alone; CopyAttribute allows one old type per class, so each N can have at
-        /// most one copier.
+        /// Keyed by ICopyType&lt;O, N&gt;, so another old type X never finds the copier from O.
         /// </summary>
         private Dictionary<Type, object> dicCopys = new Dictionary<Type, object>();
 
@@ -112,7 +128,7 @@ namespace tattva2.copy
 
 			object lCopy = null;
 
-			if (!dicCopys.TryGetValue(ltype, out lCopy))
+			if (!dicCopys.TryGetValue(typeof(ICopyType<O, N>), out lCopy))
 			{
 				CopyAttribute latr = (CopyAttribute) Attribute.GetCustomAttribute(ltype, typeof(CopyAttribute));
 
@@ -123,7 +139,7 @@ namespace tattva2.copy
                     if (latr.OldType.Equals(typeof(O)))
 					{
 						lCopy = BuildNewMigrType<O, N>();
-                        dicCopys[ltype] = lCopy;
+                        dicCopys[typeof(ICopyType<O, N>)] = lCopy;
 					}
 				}
 			}
