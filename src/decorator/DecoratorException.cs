@@ -1,6 +1,12 @@
 using tattva2;
 
 namespace tattva2.decorator {
+    public enum DecoratorErrorCode {
+        Unknown,
+        NotAnInterface,
+        NoPreOrPostMethod
+    }
+
     public class DecoratorException : TattvaException {
         private DecoratorErrorCode mErrorCode = DecoratorErrorCode.Unknown;
 

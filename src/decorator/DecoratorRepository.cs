@@ -5,8 +5,11 @@ using System.Threading;
 
 namespace tattva2.decorator {
     public class DecoratorRepository {
-        public static D Create<D, M>(D pChild, M pDecoMethods) where D : class {
-            return null;
+        /// <summary>
+        /// Returns an object of the emitted type, which implements D around pChild.
+        /// </summary>
+        public static D Create<D, M>(D pChild, M pDecoMethods) where D : class where M : class {
+            return new CreateDecorator<D, M>(pChild, pDecoMethods).Decorator;
         }
     }
 
@@ -29,13 +32,23 @@ namespace tattva2.decorator {
             mChild = pChild;
             mDecoMethodsInstance = pDecoMethods;
             Init();
-            CreateDecoratorType();
+            // The type name is fixed per pair, so the type is built once and kept for later calls.
+            if (sDecoratorType == null)
+                sDecoratorType = CreateDecoratorType();
+        }
+
+        /// <summary>
+        /// A new instance of the emitted type, holding the child and the hooks object.
+        /// </summary>
+        public D Decorator {
+            get { return (D)Activator.CreateInstance(sDecoratorType, mChild, mDecoMethodsInstance); }
         }
 
         // ---- Locals ---------------------------------------
         private D mChild = null;
         private Type mTypeOfD = typeof(D);
         private FieldBuilder mChildFld = null;
+        private FieldBuilder mDecoFld = null;
         private M mDecoMethodsInstance = null;
         private Type mTypeOfM = typeof(M);
         private MethodInfo mPreMethod = null;
@@ -43,6 +56,7 @@ namespace tattva2.decorator {
 
         static private AssemblyBuilder sAssemblyBldr = null;
         static private ModuleBuilder sModuleBldr = null;
+        static private Type sDecoratorType = null;
 
         /// <summary>
         /// D must be an interface. Only public methods of M count, the attribute type must match
@@ -80,7 +94,7 @@ namespace tattva2.decorator {
                 throw new DecoratorException(DecoratorErrorCode.NoPreOrPostMethod);
         }
 
-        private void CreateDecoratorType() {
+        private Type CreateDecoratorType() {
 
             // D named IOrder and M named Hooks give the type name "IOrder_Hooks".
             TypeBuilder lTypeBldr = sModuleBldr.DefineType(mTypeOfD.Name + "_" + mTypeOfM.Name, TypeAttributes.AutoClass);
@@ -91,16 +105,21 @@ namespace tattva2.decorator {
             foreach (MethodInfo lMethod in mTypeOfD.GetMethods()) {
                 CreateDecoratorMethod(lTypeBldr, lMethod);
             }
+            return lTypeBldr.CreateType();
         }
 
         private void CreateConstructor(TypeBuilder lTypeBldr) {
             mChildFld = lTypeBldr.DefineField("m" + mTypeOfD.Name, mTypeOfD,
                 FieldAttributes.Private);
+            mDecoFld = lTypeBldr.DefineField("m" + mTypeOfM.Name, mTypeOfM,
+                FieldAttributes.Private);
 
-            // FamANDAssem | Family is 2 | 4 = 6, the value of Public.
-            ConstructorBuilder lConBldr = lTypeBldr.DefineDefaultConstructor(
+            // FamANDAssem | Family is 2 | 4 = 6, the value of Public. It takes the child and the
+            // hooks object.
+            ConstructorBuilder lConBldr = lTypeBldr.DefineConstructor(
                 MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.HideBySig |
-                MethodAttributes.SpecialName | MethodAttributes.RTSpecialName);
+                MethodAttributes.SpecialName | MethodAttributes.RTSpecialName,
+                CallingConventions.Standard, new Type[] { mTypeOfD, mTypeOfM });
 
             ILGenerator lConCode = lConBldr.GetILGenerator();
             lConCode.Emit(OpCodes.Ldarg_0);
@@ -108,6 +127,9 @@ namespace tattva2.decorator {
             lConCode.Emit(OpCodes.Ldarg_0);
             lConCode.Emit(OpCodes.Ldarg_1);
             lConCode.Emit(OpCodes.Stfld, mChildFld);
+            lConCode.Emit(OpCodes.Ldarg_0);
+            lConCode.Emit(OpCodes.Ldarg_2);
+            lConCode.Emit(OpCodes.Stfld, mDecoFld);
             lConCode.Emit(OpCodes.Ret);
         }
 
@@ -122,29 +144,57 @@ namespace tattva2.decorator {
 
             ILGenerator lMthdCode = lDecoMthd.GetILGenerator();
             bool lHasNoReturnType = lMethod.ReturnType.Equals(typeof(void));
+            LocalBuilder lLocalVar = null;
 
             if (!lHasNoReturnType) {
-                LocalBuilder lLocalVar = lMthdCode.DeclareLocal(lMethod.ReturnType);
+                lLocalVar = lMthdCode.DeclareLocal(lMethod.ReturnType);
             }
 
             // Call before method
             HelperMethodCall(lMethod, lDecoMthd, lMthdCode, mPreMethod);
+
+            // Call the child's method with all the arguments, keeping its result
+            lMthdCode.Emit(OpCodes.Ldarg_0);
+            lMthdCode.Emit(OpCodes.Ldfld, mChildFld);
+            for (short lArgPos = 1; lArgPos <= lMethod.GetParameters().Length; lArgPos++)
+                lMthdCode.Emit(OpCodes.Ldarg, lArgPos);
+            lMthdCode.Emit(OpCodes.Callvirt, lMethod);
+            if (!lHasNoReturnType)
+                lMthdCode.Emit(OpCodes.Stloc, lLocalVar);
+
+            // Call after method
+            HelperMethodCall(lMethod, lDecoMthd, lMthdCode, mPostMethod);
+
+            if (!lHasNoReturnType)
+                lMthdCode.Emit(OpCodes.Ldloc, lLocalVar);
+            lMthdCode.Emit(OpCodes.Ret);
+
+            lTypeBldr.DefineMethodOverride(lDecoMthd, lMethod);
         }
 
         private void HelperMethodCall(MethodInfo pParentMethod, MethodBuilder pCurrMthd,
             ILGenerator pCurrMthdCode, MethodInfo pHelperMethod) {
             if (pHelperMethod != null) {
+                // Instance helpers are called on the hooks object held by the emitted type.
+                if (!pHelperMethod.IsStatic) {
+                    pCurrMthdCode.Emit(OpCodes.Ldarg_0);
+                    pCurrMthdCode.Emit(OpCodes.Ldfld, mDecoFld);
+                }
                 #region build parameter list
                 // Each helper parameter receives the first wrapped-method parameter whose type is
                 // assignable to it, or null when none matches.
                 foreach (var lArg in pHelperMethod.GetParameters()) {
                     Type lTypeDemanded = lArg.ParameterType;
                     bool lArgFound = false;
-                    short lArgPos = 0;
+                    // Argument 0 is this, so the wrapped method's parameters start at 1.
+                    short lArgPos = 1;
                     foreach (var lSrc in pParentMethod.GetParameters()) {
                         if (lTypeDemanded.IsAssignableFrom(lSrc.ParameterType)) {
                             lArgFound = true;
                             pCurrMthdCode.Emit(OpCodes.Ldarg, lArgPos);
+                            // A value type passed to an object parameter is boxed.
+                            if (lSrc.ParameterType.IsValueType && !lTypeDemanded.IsValueType)
+                                pCurrMthdCode.Emit(OpCodes.Box, lSrc.ParameterType);
                             break;
                         }
                         lArgPos++;
@@ -154,9 +204,7 @@ namespace tattva2.decorator {
                         pCurrMthdCode.Emit(OpCodes.Ldnull);
                 };
                 #endregion build parameter list
-                if (pHelperMethod.IsStatic) {
-                    pCurrMthdCode.Emit(OpCodes.Callvirt, pHelperMethod);
-                }
+                pCurrMthdCode.Emit(pHelperMethod.IsStatic ? OpCodes.Call : OpCodes.Callvirt, pHelperMethod);
             }
         }
 
