@@ -23,6 +23,14 @@ namespace tattva2 {
 		private Int32 mDecimals = 0;
 		private object mNullValue = null;
 		private object mDefValue = null;
+		private sql.SqlSrvType? mSqlType = null;
+
+		/// <summary>
+		/// Gives the column's SQL type where the property type alone does not say it.
+		/// </summary>
+		public DataAttribute(sql.SqlSrvType pSqlType) : this(UnknownLength) {
+			mSqlType = pSqlType;
+		}
 
 		/// <summary>
 		/// A negative length throws. Zero is allowed and means unknown.
@@ -48,6 +56,7 @@ namespace tattva2 {
 		/// </summary>
 		public object NullValue { get { return mNullValue; } set { mNullValue = value; } }
 		public object DefaultValue { get { return mDefValue; } set { mDefValue = value; } }
+		public sql.SqlSrvType? SqlType { get { return mSqlType; } }
 
 		internal static readonly Type Type = typeof(DataAttribute);
 	}

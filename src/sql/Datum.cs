@@ -78,7 +78,7 @@ namespace tattva2.sql
             for ( int i = 1; i < lc; i++ )
             {
                 tSetV = base[ i ];
-                sb.Append( c.Space );
+                sb.Append( c.CommaSpace );
                 tSetV.Expression( pBuilder );
             }
         }
