@@ -88,9 +88,9 @@ namespace tattva2.sql
         /// <param name="pTable"></param>
         private SqlFill CreateNewSqlFill( iTable pTable )
         {
-            // The generated type name is "SqlFill" followed by the simple class name of the table
-            // type.
-            TypeBuilder bldrSqlFill = sModuleBldr.DefineType( "SqlFill" + pTable.Type.Name, TypeAttributes.Public );
+            // The generated type name is "SqlFill" followed by the full name of the table type, so
+            // two table classes of the same name get their own fill types.
+            TypeBuilder bldrSqlFill = sModuleBldr.DefineType( "SqlFill" + pTable.Type.FullName, TypeAttributes.Public );
             bldrSqlFill.AddInterfaceImplementation( sTypeSqlFill );
 
             MethodAttributes methodAttrs = 
