@@ -70,8 +70,8 @@ namespace tattva2.Tests {
       private string mCalls = "";
 
       public iExecutor GetExe() { return new Executor(new MySqlConnection(cConnection)); }
-      public void Before(iExecutor exe, Execution pExecution) { mCalls += "Before " + pExecution.State + ";"; }
-      public void After(iExecutor exe, Execution pExecution) { mCalls += "After " + pExecution.State + ";"; }
+      void iExecutionCallback.Before(iExecutor exe, Execution pExecution) { mCalls += "Before " + pExecution.State + ";"; }
+      void iExecutionCallback.After(iExecutor exe, Execution pExecution) { mCalls += "After " + pExecution.State + ";"; }
 
       public SqlDbTests() {
          using (var lConn = new MySqlConnection(cConnection)) {
@@ -112,7 +112,9 @@ namespace tattva2.Tests {
          var lEvents = new IntegrityEvents();
          lEvents.TableCreateBefore += e => e.Cancel = e.Table.Name == "Country";
          Integrity<V1.Db>(lEvents);
-         Assert.Equal("Currency", Text(Rows<TABLES>(), lT => lT.TableName));
+         TABLES[] lTables = Rows<TABLES>();
+         Assert.Contains(lTables, lT => lT.TableName == "Currency");
+         Assert.DoesNotContain(lTables, lT => lT.TableName == "Country");
       }
 
       [Fact]
