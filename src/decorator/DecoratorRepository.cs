@@ -182,7 +182,7 @@ namespace tattva2.decorator {
                 }
                 #region build parameter list
                 // Each helper parameter receives the first wrapped-method parameter whose type is
-                // assignable to it, or null when none matches.
+                // assignable to it, or null when none matches (a value type gets its default).
                 foreach (var lArg in pHelperMethod.GetParameters()) {
                     Type lTypeDemanded = lArg.ParameterType;
                     bool lArgFound = false;
@@ -200,7 +200,9 @@ namespace tattva2.decorator {
                         lArgPos++;
                     }
 
-                    if (!lArgFound)
+                    if (!lArgFound && lTypeDemanded.IsValueType)
+                        pCurrMthdCode.Emit(OpCodes.Ldloc, pCurrMthdCode.DeclareLocal(lTypeDemanded));
+                    else if (!lArgFound)
                         pCurrMthdCode.Emit(OpCodes.Ldnull);
                 };
                 #endregion build parameter list
