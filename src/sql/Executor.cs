@@ -175,20 +175,25 @@ namespace tattva2.sql {
 			iTable lTable = Table.GetTable(pSelect.ReturnType);
 			iColumn[] lCols = lTable.TableColumns.ToArray();
 			SqlFill lFill = SqlFillBuilder.Value[lTable];
+			object[] lNulls = new object[lCols.Length];
+			iTypeHandler[] lHandlers = new iTypeHandler[lCols.Length];
+			for(int i = 0; i < lCols.Length; i++) {
+				Type lType = lCols[i].ExprType;
+				DataAttribute lData = lCols[i].DataAttribute;
+				lNulls[i] = (lData != null && lData.NullValue != null) ? lData.NullValue
+					: (lType.IsValueType ? Activator.CreateInstance(lType) : null);
+				lHandlers[i] = Executor.Handler(lType);
+			}
 			ArrayList lRows = new ArrayList();
 			using(IDataReader lReader = mExe.Read(pSelect)) {
 				while(lReader.Read()) {
 					object[] lValues = new object[lCols.Length];
 					for(int i = 0; i < lCols.Length; i++) {
 						int lIdx = lReader.GetOrdinal(lCols[i].Name);
-						Type lType = lCols[i].ExprType;
-						DataAttribute lData = lCols[i].DataAttribute;
-						iTypeHandler lHandler = Executor.Handler(lType);
 						if(lReader.IsDBNull(lIdx)) {
-							lValues[i] = (lData != null && lData.NullValue != null) ? lData.NullValue
-								: (lType.IsValueType ? Activator.CreateInstance(lType) : null);
+							lValues[i] = lNulls[i];
 						} else {
-							lValues[i] = lHandler != null ? lHandler.ReadDataReader(lReader, lIdx) : lReader.GetValue(lIdx);
+							lValues[i] = lHandlers[i] != null ? lHandlers[i].ReadDataReader(lReader, lIdx) : lReader.GetValue(lIdx);
 						}
 					}
 					object lRow = Activator.CreateInstance(lTable.Type);
