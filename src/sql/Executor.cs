@@ -69,17 +69,21 @@ namespace tattva2.sql {
 		/// Runs a statement, its values as parameters.
 		/// </summary>
 		internal int Execute(iExpression pStatement) {
-			SqlBuilder lBuilder = new SqlBuilder();
-			pStatement.Expression(lBuilder);
-			lBuilder.Prepare(mCmd);
-			return mCmd.ExecuteNonQuery();
+			return Prepare(pStatement).ExecuteNonQuery();
 		}
 
 		internal IDataReader Read(iExpression pSelect) {
+			return Prepare(pSelect).ExecuteReader();
+		}
+
+		/// <summary>
+		/// Puts the statement's text and parameters into the command.
+		/// </summary>
+		private IDbCommand Prepare(iExpression pStatement) {
 			SqlBuilder lBuilder = new SqlBuilder();
-			pSelect.Expression(lBuilder);
+			pStatement.Expression(lBuilder);
 			lBuilder.Prepare(mCmd);
-			return mCmd.ExecuteReader();
+			return mCmd;
 		}
 
 		internal static iTypeHandler Handler(Type pType) {
