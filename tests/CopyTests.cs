@@ -1,6 +1,26 @@
 using tattva2.copy;
 using Xunit;
 
+namespace tattva2.Tests.V1 {
+   public class Customer {
+      public string Name { get; set; }
+   }
+}
+
+namespace tattva2.Tests.V2 {
+   [Copy(typeof(V1.Customer))]
+   public class Customer {
+      public string Name { get; set; }
+   }
+}
+
+namespace tattva2.Tests.V3 {
+   [Copy(typeof(V2.Customer))]
+   public class Customer {
+      public string Name { get; set; }
+   }
+}
+
 namespace tattva2.Tests {
    public class CopyTests {
       public class OldRec {
@@ -68,6 +88,14 @@ namespace tattva2.Tests {
          Assert.Null(CopyBuilder.Value.GetCopyType<Plain, NewOnce>());
          Assert.NotNull(CopyBuilder.Value.GetCopyType<OldRec, NewOnce>());
          Assert.Null(CopyBuilder.Value.GetCopyType<Plain, NewOnce>());
+      }
+
+      [Fact]
+      public void Copy_ChainOfSameNamedVersionsCopiesThroughBothSteps() {
+         var lC2 = CopyBuilder.Value.GetCopyType<V1.Customer, V2.Customer>().Copy(new V1.Customer { Name = "z" }, null);
+         var lC3 = CopyBuilder.Value.GetCopyType<V2.Customer, V3.Customer>().Copy(lC2, null);
+
+         Assert.Equal("z", lC3.Name);
       }
    }
 }

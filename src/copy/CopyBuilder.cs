@@ -154,8 +154,9 @@ namespace tattva2.copy
 			Type ltype = typeof(N);
 
 			// NotPublic, because the copier is only reached through the ICopyType interface it
-			// implements.
-			TypeBuilder ltypeMigrBldr = sModuleBldr.DefineType("ICopy_" + ltype.Name, TypeAttributes.NotPublic);
+			// implements; named after N's full name, so versions of one class in other namespaces
+			// each get their own.
+			TypeBuilder ltypeMigrBldr = sModuleBldr.DefineType("ICopy_" + ltype.FullName, TypeAttributes.NotPublic);
 
 			ltypeMigrBldr.AddInterfaceImplementation(ltypeMigr);
 
