@@ -27,6 +27,7 @@ namespace tattva2.Tests {
 
       public class Row {
          [DataGridViewColumn("s", "Amount", Order = 2, Width = 50, InputLength = 5, Validate = true, InvalidValue = 0)]
+         [DataGridViewColumn("u", "Sum")]
          public int Amount { get; set; }
          [DataGridViewColumn("s", "Kind", Order = 1, ColType = typeof(DataGridViewComboBoxColumn), Validate = true)]
          public string Kind { get; set; }
@@ -130,6 +131,7 @@ namespace tattva2.Tests {
                       new object[] { lTbx.HeaderText, lTbx.DataPropertyName, lTbx.Width, lTbx.MaxInputLength });
 
          Assert.IsType<DataGridViewTextBoxColumn>(lHelper.CreateGridViewColumns("s")[0]);
+         Assert.Equal("Sum", Assert.Single(lHelper.CreateGridViewColumns("u")).HeaderText);
       }
 
       [Fact]

@@ -3,8 +3,8 @@ using System.Windows.Forms;
 
 namespace tattva2.forms {
    /// <summary>
-   /// Several may sit on one property, one per table style, but DgvcHelper keeps only the first one
-   /// it reads for each property.
+   /// Several may sit on one property, one per table style; DgvcHelper gives the property a column
+   /// in each of those styles.
    /// </summary>
    [AttributeUsage(AttributeTargets.Property, AllowMultiple = true) ] // multiuse attribute
    public class DataGridViewColumnAttribute : FormsAttribute, IComparable {

@@ -43,9 +43,6 @@ namespace tattva2.forms
                   }
 
                   lCaList.Add(new DgvcData(lProp, lCA)); 
-                  // Only the first attribute found on a property is used; any further ones, even
-                  // for other table styles, are ignored.
-                  break;
                }
             }
          }
