@@ -7,7 +7,7 @@ namespace tattva2.forms
    public class DgvUtils
    {
       // Singleton
-      public DgvUtils Instance {get {return SingletonHolder.cUtils;} }
+      public static DgvUtils Instance {get {return SingletonHolder.cUtils;} }
       
       private class SingletonHolder {
          internal static DgvUtils cUtils = new DgvUtils();

@@ -382,8 +382,8 @@ namespace tattva2.forms
       /// e.g. TextChanged for the Text property of a TextBox control.
       /// </summary>
       public event EventHandler Changed { 
-         add      { if(null != mCtrl) {mEvent.AddEventHandler(mCtrl, value); } } 
-         remove   { if(null != mCtrl) {mEvent.RemoveEventHandler(mCtrl, value); } }
+         add      { if(null != mCtrl && null != mEvent) {mEvent.AddEventHandler(mCtrl, value); } } 
+         remove   { if(null != mCtrl && null != mEvent) {mEvent.RemoveEventHandler(mCtrl, value); } }
       }
 
       internal void SetDataAttributes() {
