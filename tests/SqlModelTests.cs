@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using tattva2.sql;
 using Xunit;
 
@@ -62,6 +64,17 @@ namespace tattva2.Tests {
       public class NoTable {
       }
 
+      // Used by one test only, so its first lookups happen there, on several threads at once.
+      [Schema]
+      public interface Threaded {
+      }
+
+      [Table(typeof(Threaded))]
+      public class Shared {
+         [Column(PrimaryKey = true)]
+         public int X { get; set; }
+      }
+
       private static iTable mOrd = SqlUtils.Table<Ord>();
 
       private static iColumn Col(String pName) {
@@ -99,6 +112,17 @@ namespace tattva2.Tests {
          Assert.Null(lTable.InitialData);
          Assert.True(lTable.AreEqual(new Cust { Id = 1, A = "x" }, new Cust { Id = 1, A = "x", Free = 2 }));
          Assert.False(lTable.AreEqual(new Cust { Id = 1, A = "x" }, new Cust { Id = 1, A = "y" }));
+      }
+
+      [Fact]
+      public void SchemaTableAndFillAreBuiltOnceAcrossThreads() {
+         var lGo = new Barrier(8);
+         var lTasks = Enumerable.Range(0, 8).Select(i => Task.Factory.StartNew(() => {
+            lGo.SignalAndWait();
+            return new object[] { Schema.GetSchema(typeof(Threaded)), SqlFillBuilder.Value[SqlUtils.Table<Shared>()] };
+         }, TaskCreationOptions.LongRunning)).ToArray();
+         Assert.Single(lTasks.Select(lTask => lTask.Result[0]).Distinct());
+         Assert.Single(lTasks.Select(lTask => lTask.Result[1]).Distinct());
       }
 
       [Fact]

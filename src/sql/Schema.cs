@@ -12,9 +12,11 @@ namespace tattva2.sql {
 		/// </summary>
 		public static iSchema GetSchema(Type pType) {
 			iSchema schema = null;
-			if(!sCache.TryGetValue(pType, out schema)) {
-				schema = new Schema(pType);
-				sCache[pType] = schema;
+			lock(sCache) {
+				if(!sCache.TryGetValue(pType, out schema)) {
+					schema = new Schema(pType);
+					sCache[pType] = schema;
+				}
 			}
 			return schema;
 		}

@@ -73,10 +73,15 @@ namespace tattva2.sql
             get
             {
                 SqlFill retVal = null;
-                if ( !mDicSqlFills.TryGetValue( pTable.Type, out retVal ) )
+                // One lock for the lookup and the build, so threads sharing the builder neither
+                // corrupt the dictionary nor define one type twice.
+                lock ( mDicSqlFills )
                 {
-                    retVal = CreateNewSqlFill( pTable );
-                    mDicSqlFills[ pTable.Type ] = retVal;
+                    if ( !mDicSqlFills.TryGetValue( pTable.Type, out retVal ) )
+                    {
+                        retVal = CreateNewSqlFill( pTable );
+                        mDicSqlFills[ pTable.Type ] = retVal;
+                    }
                 }
                 return retVal;
             }

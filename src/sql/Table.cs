@@ -13,9 +13,11 @@ namespace tattva2.sql {
 		/// </summary>
 		public static iTable GetTable(Type pType) {
 			iTable lTable = null;
-			if(!sCache.TryGetValue(pType, out lTable)) {
-				lTable = new Table(pType);
-				sCache[pType] = lTable;
+			lock(sCache) {
+				if(!sCache.TryGetValue(pType, out lTable)) {
+					lTable = new Table(pType);
+					sCache[pType] = lTable;
+				}
 			}
 			return lTable;
 		}
