@@ -155,6 +155,11 @@ namespace tattva2.sql
             catch ( Exception e )
             {
                 sLogger.Error( "Unknonwn Error", e );
+                // exe is still null when GetExe itself failed.
+                if ( exe == null )
+                {
+                    throw new SqlException( SqlErrorCode.Database, e.Message, e );
+                }
                 exe.ThrowSqlExceptionIf( e );
             }
         } // Execute.

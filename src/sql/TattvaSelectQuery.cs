@@ -81,25 +81,27 @@ namespace tattva2.sql {
 			}
 	
 			// order by the primary key when a return table is present and no order was specified
-			lCtr = mOrderBy.Count;
-			// The primary-key order is added into mOrderBy itself. It therefore stays after the
-			// first Expression call, and later calls treat it as an explicit order.
+			iSortOrders lOrderBy = mOrderBy;
+			lCtr = lOrderBy.Count;
+			// The primary-key order goes into a list of this call only, so mOrderBy stays as the
+			// caller left it.
 			if(lCtr == 0 && mReturnTable != null) {
+				lOrderBy = new SortOrders();
 				iColumn[] lPK = mReturnTable.TableColumns.PrimaryKey;
 				if(lPK != null && lPK.Length > 0) {
 					foreach(iColumn lCol in lPK) {
-						mOrderBy.Add(new Order(lCol));
+						lOrderBy.Add(new Order(lCol));
 					}
 				}
-				lCtr = mOrderBy.Count;
+				lCtr = lOrderBy.Count;
 			}
 			if(lCtr > 0) {
 				lSB.Append(lConstants.Space);
 				lSB.Append(lConstants.OrderBySpace);
-				mOrderBy[0].Expression(pBuilder);
+				lOrderBy[0].Expression(pBuilder);
 				for(i = 1; i < lCtr; i++) {
 					lSB.Append(lConstants.CommaSpace);
-					mOrderBy[i].Expression(pBuilder);
+					lOrderBy[i].Expression(pBuilder);
 				}
 			}
 		}
