@@ -134,8 +134,11 @@ namespace tattva2.csv {
                                 }
                             }
 
-                        } else {
+                        } else if (mCharBuffer.Length > 0) {
                             MoveChars(mCharBuffer, lResult, 1);
+                        } else {
+                            // End of data without a closing encloser ends the field.
+                            lDone = true;
                         }
                     }
                 } else {
