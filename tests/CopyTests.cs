@@ -1,3 +1,6 @@
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using tattva2.copy;
 using Xunit;
 
@@ -54,6 +57,12 @@ namespace tattva2.Tests {
          public string Name { get; set; }
       }
 
+      // Used by one test only, so its copier is first asked for there, on several threads at once.
+      [Copy(typeof(Plain))]
+      public class FromPlain {
+         public string Name { get; set; }
+      }
+
       private static OldRec OldOne() {
          return new OldRec { Name = "Ann", Code = 7, Secret = "x", Note = "abcdef", Size = "9" };
       }
@@ -88,6 +97,16 @@ namespace tattva2.Tests {
          Assert.Null(CopyBuilder.Value.GetCopyType<Plain, NewOnce>());
          Assert.NotNull(CopyBuilder.Value.GetCopyType<OldRec, NewOnce>());
          Assert.Null(CopyBuilder.Value.GetCopyType<Plain, NewOnce>());
+      }
+
+      [Fact]
+      public void GetCopyType_BuildsOneCopierForThreadsAskingAtOnce() {
+         var lGo = new Barrier(8);
+         var lTasks = Enumerable.Range(0, 8).Select(i => Task.Factory.StartNew(() => {
+            lGo.SignalAndWait();
+            return CopyBuilder.Value.GetCopyType<Plain, FromPlain>();
+         }, TaskCreationOptions.LongRunning)).ToArray();
+         Assert.Single(lTasks.Select(lTask => lTask.Result).Distinct());
       }
 
       [Fact]

@@ -128,18 +128,23 @@ namespace tattva2.copy
 
 			object lCopy = null;
 
-			if (!dicCopys.TryGetValue(typeof(ICopyType<O, N>), out lCopy))
+			// One lock for the lookup and the build, so threads sharing the builder neither corrupt
+			// the dictionary nor define one copier type twice.
+			lock (dicCopys)
 			{
-				CopyAttribute latr = (CopyAttribute) Attribute.GetCustomAttribute(ltype, typeof(CopyAttribute));
-
-				if (latr != null)
+				if (!dicCopys.TryGetValue(typeof(ICopyType<O, N>), out lCopy))
 				{
-                    // Exact type match only; a base or derived class of the named old type gets no
-                    // copier.
-                    if (latr.OldType.Equals(typeof(O)))
+					CopyAttribute latr = (CopyAttribute) Attribute.GetCustomAttribute(ltype, typeof(CopyAttribute));
+
+					if (latr != null)
 					{
-						lCopy = BuildNewMigrType<O, N>();
-                        dicCopys[typeof(ICopyType<O, N>)] = lCopy;
+                        // Exact type match only; a base or derived class of the named old type gets
+                        // no copier.
+                        if (latr.OldType.Equals(typeof(O)))
+						{
+							lCopy = BuildNewMigrType<O, N>();
+                            dicCopys[typeof(ICopyType<O, N>)] = lCopy;
+						}
 					}
 				}
 			}
