@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using tattva2.decorator;
 using Xunit;
 
@@ -40,6 +43,12 @@ namespace tattva2.Tests {
          public static void After(string pText) { sLog.Add("post " + (pText ?? "null")); }
       }
 
+      // Used by one test only, so its type is first built there, on several threads at once.
+      public class PreOnly {
+         [PreCall]
+         public static void Before() { }
+      }
+
       [Fact]
       public void Create_InstanceHooksRunPreChildPostAndSeeArguments() {
          var lLog = new List<string>();
@@ -77,6 +86,16 @@ namespace tattva2.Tests {
 
          Assert.Equal(new[] { "b pre x x", "child x", "b post 0" }, lLog2);
          Assert.Equal(new[] { "a pre y y", "child y", "a post 0" }, lLog1);
+      }
+
+      [Fact]
+      public void Create_OnSeveralThreadsAtOnceBuildsTheTypeOnce() {
+         var lGo = new Barrier(8);
+         var lTasks = Enumerable.Range(0, 8).Select(i => Task.Factory.StartNew(() => {
+            lGo.SignalAndWait();
+            return DecoratorRepository.Create<ICalc, PreOnly>(new Calc(new List<string>()), null);
+         }, TaskCreationOptions.LongRunning)).ToArray();
+         Assert.All(lTasks, lTask => Assert.Equal(5, lTask.Result.Add(2, 3)));
       }
 
       [Fact]

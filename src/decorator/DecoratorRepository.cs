@@ -32,9 +32,12 @@ namespace tattva2.decorator {
             mChild = pChild;
             mDecoMethodsInstance = pDecoMethods;
             Init();
-            // The type name is fixed per pair, so the type is built once and kept for later calls.
-            if (sDecoratorType == null)
-                sDecoratorType = CreateDecoratorType();
+            // The type name is fixed per pair, so the type is built once and kept for later calls;
+            // the lock keeps two threads from defining it twice.
+            lock (sModuleBldr) {
+                if (sDecoratorType == null)
+                    sDecoratorType = CreateDecoratorType();
+            }
         }
 
         /// <summary>
