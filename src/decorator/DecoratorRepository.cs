@@ -117,10 +117,9 @@ namespace tattva2.decorator {
             mDecoFld = lTypeBldr.DefineField("m" + mTypeOfM.Name, mTypeOfM,
                 FieldAttributes.Private);
 
-            // FamANDAssem | Family is 2 | 4 = 6, the value of Public. It takes the child and the
-            // hooks object.
+            // A public constructor that takes the child and the hooks object.
             ConstructorBuilder lConBldr = lTypeBldr.DefineConstructor(
-                MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.HideBySig |
+                MethodAttributes.Public | MethodAttributes.HideBySig |
                 MethodAttributes.SpecialName | MethodAttributes.RTSpecialName,
                 CallingConventions.Standard, new Type[] { mTypeOfD, mTypeOfM });
 
@@ -137,12 +136,12 @@ namespace tattva2.decorator {
         }
 
         private void CreateDecoratorMethod(TypeBuilder lTypeBldr, MethodInfo lMethod) {
-            // Access is Public as above. VtableLayoutMask has the value of NewSlot, and Virtual
-            // with Final lets the method implement the interface member without being overridable.
+            // Public as above. Virtual with Final lets the method implement the interface member
+            // without being overridable.
             MethodBuilder lDecoMthd = lTypeBldr.DefineMethod(lMethod.Name,
-                MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.Final |
+                MethodAttributes.Public | MethodAttributes.Final |
                         MethodAttributes.Virtual | MethodAttributes.HideBySig |
-                MethodAttributes.VtableLayoutMask,
+                MethodAttributes.NewSlot,
                 lMethod.ReturnType, GetParameterTypes(lMethod.GetParameters()));
 
             ILGenerator lMthdCode = lDecoMthd.GetILGenerator();

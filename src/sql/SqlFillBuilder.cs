@@ -99,7 +99,7 @@ namespace tattva2.sql
             bldrSqlFill.AddInterfaceImplementation( sTypeSqlFill );
 
             MethodAttributes methodAttrs = 
-                MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.Virtual;
+                MethodAttributes.Public | MethodAttributes.Virtual;
             Type returnType = typeof( void );
             // Every generated method has the shape void(object row, object[] values).
             Type[] methodParams = new Type [ 2 ] { typeof( object ), typeof( object[] ) };
@@ -168,7 +168,7 @@ namespace tattva2.sql
             iLGen.Emit( OpCodes.Ret );
 
             // Binding to the interface method makes calls through SqlFill reach this body.
-            bldrSqlFill.DefineMethodOverride( (MethodInfo)bldrMeth, pBaseMethod );
+            bldrSqlFill.DefineMethodOverride( bldrMeth, pBaseMethod );
         }
 
         /// <summary>
@@ -210,7 +210,7 @@ namespace tattva2.sql
 
             iLGen.Emit( OpCodes.Ret );
             
-            bldrSqlFill.DefineMethodOverride( (MethodInfo)bldrMeth, pBaseMethod );
+            bldrSqlFill.DefineMethodOverride( bldrMeth, pBaseMethod );
         }
     }
 }
