@@ -190,19 +190,16 @@ namespace tattva2.copy
 
             // Public properties with a getter; a later property with the same name replaces an
             // earlier one in the dictionary.
-            foreach (PropertyInfo prop in lO.GetProperties())
+            foreach (PropertyInfo lProp in lO.GetProperties())
 			{
-                PropertyInfo lProp = prop;
                 if (lProp.GetGetMethod() != null)
                 {
                     lOs[lProp.Name] = lProp;
                 }
 			}
 
-            foreach (PropertyInfo prop in lN.GetProperties())
+            foreach (PropertyInfo lProp in lN.GetProperties())
             {
-                PropertyInfo lProp = prop;
-
                 // Targets need a public setter and no CopyIgnore attribute.
                 if (lProp.GetSetMethod() != null && Attribute.GetCustomAttribute(lProp, typeof(CopyIgnoreAttribute)) == null)
                 {

@@ -186,7 +186,7 @@ namespace tattva2.csv {
                     break;
             }
             mRecordSeparatorParsed = false;
-            return lRec.ToArray(); ;
+            return lRec.ToArray();
         }
     }
 }

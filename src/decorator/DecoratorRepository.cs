@@ -206,7 +206,7 @@ namespace tattva2.decorator {
                         pCurrMthdCode.Emit(OpCodes.Ldloc, pCurrMthdCode.DeclareLocal(lTypeDemanded));
                     else if (!lArgFound)
                         pCurrMthdCode.Emit(OpCodes.Ldnull);
-                };
+                }
                 #endregion build parameter list
                 pCurrMthdCode.Emit(pHelperMethod.IsStatic ? OpCodes.Call : OpCodes.Callvirt, pHelperMethod);
             }

@@ -108,9 +108,7 @@ namespace tattva2.forms
             ControlAttribute lControl = (ControlAttribute)Attribute.GetCustomAttribute(lPInfo, lCtrlAttrType);
             if (null != lControl) { // Annotated w/ a ControlAttribute-Derived class
                DataAttribute lDAttr = (DataAttribute)Attribute.GetCustomAttribute(lPInfo, DataAttribute.Type);
-               FormControl lFc = null;
-               
-               lFc = new FormControl(lPInfo, lControl, lDAttr);
+               FormControl lFc = new FormControl(lPInfo, lControl, lDAttr);
                
                // If two properties resolve to the same control name, both stay in the list, but
                // the dictionary keeps only the later one, so only that one receives the control.

@@ -72,7 +72,7 @@ namespace tattva2.sql
             iTable lTable = exe.TableMgr.Table<X>();
             iSelect select = exe.RowMgr.Selector<X>();
             // Only rows whose TABLE_SCHEMA is null are read, for both TABLES and COLUMNS.
-            select.Where.Add( new IsNull( lTable.TableColumns[ "TABLE_SCHEMA" ] as iExpression ) );
+            select.Where.Add( new IsNull( lTable.TableColumns[ "TABLE_SCHEMA" ] ) );
             return exe.RowMgr.Select<X>( select );
         }
 
@@ -142,8 +142,6 @@ namespace tattva2.sql
         {
             if ( pObjTable.MasterData != null )
             {
-                System.Collections.ArrayList lList = new System.Collections.ArrayList();
-
                 SqlFill fill = tattva2.sql.SqlFillBuilder.Value[ pObjTable ];
 
                 System.Array selArray = exe.RowMgr.Select( pObjTable.Type );
@@ -215,8 +213,6 @@ namespace tattva2.sql
         {
             if ( pObjTable.MasterByKey != null )
             {
-                System.Collections.ArrayList lList = new System.Collections.ArrayList();
-
                 SqlFill fill = tattva2.sql.SqlFillBuilder.Value[ pObjTable ];
 
                 System.Array selArray = exe.RowMgr.Select( pObjTable.Type );
@@ -271,16 +267,14 @@ namespace tattva2.sql
             // Columns are matched by name only. Type, size and nullability differences are not
             // acted on here.
             HashedCollection<string, COLUMNS> lDbCols = new HashedCollection<string,COLUMNS>();
-            foreach ( COLUMNS lTCol in pDbTable.Columns )
+            foreach ( COLUMNS lColumn in pDbTable.Columns )
             {
-                COLUMNS lColumn = lTCol;
                 lDbCols[ lColumn.ColumnName ] = lColumn;
             }
 
             HashedCollection<string,iColumn> lObjCols = new HashedCollection<string,iColumn>();
-            foreach ( iColumn lTCol in pObjTable.TableColumns )
+            foreach ( iColumn lColumn in pObjTable.TableColumns )
             {
-                iColumn lColumn = lTCol;
                 lObjCols[ lColumn.Name ] = lColumn;
             }
 

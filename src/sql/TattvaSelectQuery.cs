@@ -151,10 +151,8 @@ namespace tattva2.sql {
 		/// Every item is added in ascending order.
 		/// </summary>
 		public void AddRange<T>(T[] pItems) where T : iValueExpr {
-			iValueExpr it = null;
-			foreach(T i in pItems) {
-				it = i;
-				Add(it, SortOrder.Asc);
+			foreach(T lItem in pItems) {
+				Add(lItem, SortOrder.Asc);
 			}
 		}
 	}
