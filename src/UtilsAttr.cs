@@ -19,7 +19,7 @@ namespace tattva2 {
 		public DataAttribute() : this(UnknownLength) { }
 		#endregion Serializable
 
-		private Int32 mLength = 0;
+		private Int32 mLength = UnknownLength;
 		private Int32 mDecimals = 0;
 		private object mNullValue = null;
 		private object mDefValue = null;

@@ -145,7 +145,8 @@ namespace tattva2.csv {
                 int lOtherIndex = ((CsvValue)obj).mCsvValAttr.Index;
                 // Example: indexes -1 and 3 give 3 - (-1) = 4, so -1 sorts after. Indexes 3 and -1
                 // give -1 - 3 = -4.
-                if ((lMyIndex == -1) ^ (lOtherIndex == -1))     // Make sure an index of -1 always sorts last
+                // Make sure an index of -1 always sorts last
+                if ((lMyIndex == CsvValueAttribute.cDefaultIndex) ^ (lOtherIndex == CsvValueAttribute.cDefaultIndex))
                     lResult = lOtherIndex - lMyIndex;
                 else
                     lResult = lMyIndex - lOtherIndex;
