@@ -47,8 +47,8 @@ namespace tattva2.csv
 		{
 		}
 
-        public CsvSerializer(iCsvConfig mConfig)
-            : this(mConfig, new CsvObject<T>())
+        public CsvSerializer(iCsvConfig pConfig)
+            : this(pConfig, new CsvObject<T>())
         {
         }
 

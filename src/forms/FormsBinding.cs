@@ -101,11 +101,11 @@ namespace tattva2.forms
          mCntProperty = pInfo;
       }
 
-      private void ParseType(Type mObjType, Type lCtrlAttrType) {
-         foreach (PropertyInfo lPInfo in mObjType.GetProperties()) {
+      private void ParseType(Type pObjType, Type pCtrlAttrType) {
+         foreach (PropertyInfo lPInfo in pObjType.GetProperties()) {
             // GetCustomAttribute throws AmbiguousMatchException when a property has more than one
             // matching attribute.
-            ControlAttribute lControl = (ControlAttribute)Attribute.GetCustomAttribute(lPInfo, lCtrlAttrType);
+            ControlAttribute lControl = (ControlAttribute)Attribute.GetCustomAttribute(lPInfo, pCtrlAttrType);
             if (null != lControl) { // Annotated w/ a ControlAttribute-Derived class
                DataAttribute lDAttr = (DataAttribute)Attribute.GetCustomAttribute(lPInfo, DataAttribute.Type);
                FormControl lFc = new FormControl(lPInfo, lControl, lDAttr);

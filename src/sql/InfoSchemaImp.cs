@@ -397,19 +397,19 @@ namespace tattva2.sql
 
             // Orders by schema, then table, then ordinal position. For example, ("", "A", 2) sorts
             // after ("", "A", 1) and before ("", "B", 1).
-            int retVAl = this.TableSchema.CompareTo( lColumn.TableSchema );
+            int retVal = this.TableSchema.CompareTo( lColumn.TableSchema );
 
-            if ( retVAl == 0 )
+            if ( retVal == 0 )
             {
-                retVAl = this.TableName.CompareTo( lColumn.TableName );
+                retVal = this.TableName.CompareTo( lColumn.TableName );
                 
-                if ( retVAl == 0 )
+                if ( retVal == 0 )
                 {
-                    retVAl = this.ORDINAL_POSITION.CompareTo( lColumn.ORDINAL_POSITION );                
+                    retVal = this.ORDINAL_POSITION.CompareTo( lColumn.ORDINAL_POSITION );                
                 }
             }
             
-            return retVAl;
+            return retVal;
         }
     }
 

@@ -99,38 +99,38 @@ namespace tattva2.sql
             mEvents.DoEndEvent( exe, mSchema, null, null );
         }
 
-        protected virtual void TableIntegrity( HashedCollection<string, TABLES> mDbTables, iTable lObjTable )
+        protected virtual void TableIntegrity( HashedCollection<string, TABLES> pDbTables, iTable pObjTable )
         {
             TABLES lDbTab = null;
-            // An existing table is matched by lObjTable.Name against the database table name.
-            if ( mDbTables.TryGetValue( lObjTable.Name, out lDbTab ) )
+            // An existing table is matched by pObjTable.Name against the database table name.
+            if ( pDbTables.TryGetValue( pObjTable.Name, out lDbTab ) )
             {
-                ColumnIntegrity( lDbTab, lObjTable );
-                MasterDataIntegrity( lObjTable );
-                MasterByKeyIntegrity( lObjTable );
+                ColumnIntegrity( lDbTab, pObjTable );
+                MasterDataIntegrity( pObjTable );
+                MasterByKeyIntegrity( pObjTable );
 
             }
-            else if ( !mEvents.DoTableCreateBefore( exe, mSchema, lObjTable, null ).Cancel )
+            else if ( !mEvents.DoTableCreateBefore( exe, mSchema, pObjTable, null ).Cancel )
             {
                 // Creation happens only when no handler cancels it. A cancelled creation also
                 // skips the master-data steps.
-                exe.TableMgr.Create( lObjTable.Type );
-                mEvents.DoTableCreateAfter( exe, mSchema, lObjTable, null );
+                exe.TableMgr.Create( pObjTable.Type );
+                mEvents.DoTableCreateAfter( exe, mSchema, pObjTable, null );
                 // Initial data is inserted only when the table is created; existing tables never
                 // receive it.
-                if ( lObjTable.InitialData != null )
+                if ( pObjTable.InitialData != null )
                 {
-                    if ( !mEvents.DoInitialDataBefore( exe, mSchema, lObjTable, null ).Cancel )
+                    if ( !mEvents.DoInitialDataBefore( exe, mSchema, pObjTable, null ).Cancel )
                     {
-                        exe.RowMgr.InsertObjects( lObjTable.InitialData );
-                        mEvents.DoInitialDataAfter( exe, mSchema, lObjTable, null );
+                        exe.RowMgr.InsertObjects( pObjTable.InitialData );
+                        mEvents.DoInitialDataAfter( exe, mSchema, pObjTable, null );
                     }
                 }
 
                 // Master steps run after the initial data, so their rules apply to any initial
                 // rows that share a key.
-                MasterDataIntegrity( lObjTable );
-                MasterByKeyIntegrity( lObjTable );
+                MasterDataIntegrity( pObjTable );
+                MasterByKeyIntegrity( pObjTable );
             }
         }
 
